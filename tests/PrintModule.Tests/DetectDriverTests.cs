@@ -1,0 +1,32 @@
+using Xunit;
+
+namespace PrintModule.Tests
+{
+	public class DetectDriverTests
+	{
+		[Fact]
+		public void DriverNamesAreMatchedAndShownAsCaption()
+		{
+			CitizenCBM1000Provider citizen=new CitizenCBM1000Provider();
+			Assert.True(citizen.DetectDriver("Citizen CBM1000 Type II"));
+			Assert.Equal("Citizen CBM1000 Type II",citizen.Caption());
+			Assert.True(new Star100Provider().DetectDriver("Star TSP100 Cutter"));
+			Assert.True(new CustomV80UProvider().DetectDriver("CUSTOM VKP80 USB"));
+			EpsonLikeProvider epson=new EpsonLikeProvider();
+			Assert.True(epson.DetectDriver("POS-80"));
+			Assert.Equal("EPSON Like Provider (через драйвер принтера POS-80)",epson.Caption());
+			Assert.False(epson.ExactDetect());
+			Assert.True(citizen.ExactDetect());
+		}
+
+		[Fact]
+		public void OtherNamesAreNotTakenForTheMake()
+		{
+			Assert.False(new CitizenCBM1000Provider().DetectDriver("Star TSP100"));
+			Assert.False(new Star100Provider().DetectDriver("Star TSP650"));
+			Assert.False(new CustomV80UProvider().DetectDriver(null));
+			Assert.False(new CustomV80SProvider().DetectDriver("CUSTOM VKP80"));
+			Assert.False(new StarProvider().DetectDriver("Star TSP100"));
+		}
+	}
+}
