@@ -95,7 +95,7 @@ namespace PrintModule
 			return m_sCaption;
 		}
 
-		string m_sCaption="Custom V80 Serial";
+		protected string m_sCaption="Custom V80 Serial";
 
 
 		#endregion
@@ -129,8 +129,8 @@ namespace PrintModule
         {
             if (sPrinterName == null)
                 return false;
-            // Stores the matched name; ae is not shown here.
-            ae = sPrinterName;
+            // Stores the matched name for Caption.
+            m_sCaption = sPrinterName;
             return sPrinterName.ToUpper().IndexOf("CUSTOM") != -1;
         }
 

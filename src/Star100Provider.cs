@@ -40,6 +40,7 @@ namespace PrintModule
 			return true;
 		}
 		string m_sCaption="Star TSP100";
+		public override string Caption(){return m_sCaption;}
 		public override bool DetectDriver(string sPrinterName)
 		{
 			if(sPrinterName==null)return false;

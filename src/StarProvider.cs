@@ -38,19 +38,19 @@ namespace PrintModule
 		public static StarPrinterState Parse(byte[] bytes)
 		{
 			StarPrinterState ss=new StarPrinterState();
-			// Byte 0 must have bit 0x01 set and bytes 1-3 must have it clear, otherwise the reply
-			// is treated as garbage. The (x&0x10)==0x01 tests can never be true.
+			// Byte 0 must have bit 0x01 set and bytes 1-3 must have it clear, and bit 0x10 must be
+			// clear in all four, otherwise the reply is treated as garbage.
 			if(
 				bytes==null||
 				bytes.Length<9||
 				    ((bytes[0]&0x01)==0x00)|| //garbage check
-					((bytes[0]&0x10)==0x01)|| //always zero
+					((bytes[0]&0x10)==0x10)|| //always zero
 					((bytes[1]&0x01)==0x01)|| //garbage check
-					((bytes[1]&0x10)==0x01)|| //always zero
+					((bytes[1]&0x10)==0x10)|| //always zero
 					((bytes[2]&0x01)==0x01)|| //garbage check
-					((bytes[2]&0x10)==0x01)|| //always zero
+					((bytes[2]&0x10)==0x10)|| //always zero
 					((bytes[3]&0x01)==0x01)|| //garbage check
-					((bytes[3]&0x10)==0x01)   //always zero
+					((bytes[3]&0x10)==0x10)   //always zero
 				)
 				ss.Error=true;
 			

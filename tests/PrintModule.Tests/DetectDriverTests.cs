@@ -10,8 +10,12 @@ namespace PrintModule.Tests
 			CitizenCBM1000Provider citizen=new CitizenCBM1000Provider();
 			Assert.True(citizen.DetectDriver("Citizen CBM1000 Type II"));
 			Assert.Equal("Citizen CBM1000 Type II",citizen.Caption());
-			Assert.True(new Star100Provider().DetectDriver("Star TSP100 Cutter"));
-			Assert.True(new CustomV80UProvider().DetectDriver("CUSTOM VKP80 USB"));
+			Star100Provider star100=new Star100Provider();
+			Assert.True(star100.DetectDriver("Star TSP100 Cutter"));
+			Assert.Equal("Star TSP100 Cutter",star100.Caption());
+			CustomV80UProvider custom=new CustomV80UProvider();
+			Assert.True(custom.DetectDriver("CUSTOM VKP80 USB"));
+			Assert.Equal("CUSTOM VKP80 USB",custom.Caption());
 			EpsonLikeProvider epson=new EpsonLikeProvider();
 			Assert.True(epson.DetectDriver("POS-80"));
 			Assert.Equal("EPSON Like Provider (через драйвер принтера POS-80)",epson.Caption());

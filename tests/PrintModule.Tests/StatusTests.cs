@@ -51,6 +51,9 @@ namespace PrintModule.Tests
 			StarProvider p=new StarProvider();
 			Assert.Equal(CanPrintEnum.PRINT_FAIL,p.ParseStateBytes(new byte[]{0x22,0,0,0,0,0,0,0,0}).CanPrint);
 			Assert.Equal(CanPrintEnum.PRINT_FAIL,p.ParseStateBytes(new byte[]{0x23,0,0,0x01,0,0,0,0,0}).CanPrint);
+			// bit 0x10 of bytes 0 to 3 is always zero in a Star status
+			Assert.False(p.ParseDetectBytes(new byte[]{0x33,0,0,0,0,0,0,0,0}));
+			Assert.False(p.ParseDetectBytes(new byte[]{0x23,0,0x10,0,0,0,0,0,0}));
 			Assert.Equal(CanPrintEnum.PRINT_FAIL,p.ParseStateBytes(new byte[]{0x23,0,0,0}).CanPrint);
 			Assert.False(p.ParseDetectBytes(null));
 		}
