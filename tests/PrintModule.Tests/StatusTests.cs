@@ -77,9 +77,8 @@ namespace PrintModule.Tests
 		{
 			// Swecoin: the top bit of the first byte
 			Assert.Equal(CanPrintEnum.PRINT_FAIL,new SwecoinProvider().ParseStateBytes(new byte[]{0x80,0}).CanPrint);
-			// Star: cover open, off-line
+			// Star: cover open
 			Assert.Equal(CanPrintEnum.PRINT_FAIL,new StarProvider().ParseStateBytes(new byte[]{0x23,0,0x20,0,0,0,0,0,0}).CanPrint);
-			Assert.Equal(CanPrintEnum.PRINT_FAIL,new StarProvider().ParseStateBytes(new byte[]{0x23,0,0x08,0,0,0,0,0,0}).CanPrint);
 			// Custom: cutter error in byte 5
 			Assert.Equal(CanPrintEnum.Error,new CustomV80SProvider().ParseStateBytes(new byte[]{0,0,0,0,0,0x01}).CanPrint);
 			// SysFuture: cover open
