@@ -17,8 +17,8 @@ import tty
 def answers(make, paper_out):
     """The queries of MAKE and the replies that the stand-in gives them."""
     if make == 'star':
-        status = bytearray([0x23, 0, 0, 0, 0, 0x08 if paper_out else 0, 0, 0, 0])
-        return {b'\x1b\x06\x01': bytes(status), b'\x05': b'\x00'}
+        return {b'\x1b\x06\x01': bytes([0x23, 0, 0, 0, 0, 0x08 if paper_out else 0, 0, 0, 0]),
+                b'\x05': b'\x00'}
     if make == 'swecoin':
         name = b'Swecoin stand-in printer'
         return {b'\x1b\x05c': (len(name) + 2).to_bytes(2, 'big') + name,
