@@ -101,9 +101,8 @@ namespace PrintModule
 		{
 			CitizenCBM1000PrinterState p=new CitizenCBM1000PrinterState();
 			
-			// A missing reply, or one longer than a byte, counts as a link error. An empty array
-			// is not caught here and indexing it throws.
-			if (bytes==null || bytes.Length>1)
+			// A missing or empty reply, or one longer than a byte, counts as a link error.
+			if (bytes==null || bytes.Length!=1)
 				p.Error=true;
 			else
 			{

@@ -69,10 +69,12 @@ namespace PrintModule
             return 1;
         }
         /// <summary>
-        /// Accepts only reply byte 93 or 94 as this model. An empty reply throws.
+        /// Accepts only reply byte 93 or 94 as this model; a missing or empty reply is not it.
         /// </summary>
         public override bool ParseDetectBytes(byte[] bytes)
 		{
+            if (bytes==null || bytes.Length==0)
+                return false;
             byte qq=(byte)bytes[0];
              return qq==(byte)93 || qq==(byte)94;
         }

@@ -102,8 +102,8 @@ namespace PrintModule
 		}
 		public override string BytesToStr(byte[] bytes)
 		{
-			// Decodes with code page 1251, while the inherited StrToBytes encodes with 866.
-			return System.Text.Encoding.GetEncoding(1251).GetString(bytes);
+			// Decodes with code page 866, as the inherited StrToBytes encodes.
+			return System.Text.Encoding.GetEncoding(866).GetString(bytes);
 		}
 	}
 }

@@ -207,12 +207,13 @@ namespace PrintModule
 		}
 		public override byte[] FontSize(byte height,byte width)
 		{
-			// Callers pass size in tens, so 20 gives height byte 2; values under 10 become 0.
+			// Callers pass sizes in tens, so 20 gives byte 2; values under 10 become 0.
 			height/=10;
+			width/=10;
 			return new byte[]{0x1B,
 								  0x69,
 								  height,
-								  height};
+								  width};
 		}
 
 		public override byte[] StrToBytes(string s)

@@ -46,6 +46,7 @@ return false;
             bytes.AddRange(new byte[] { 0x1B, 0x1F, 0x70, 0x01 });
 
             ArrayList imgs = ConvertGraphicsToBytes(bm);
+            bm.Dispose();
             
             foreach (ArrayList a in imgs)
             {
@@ -224,6 +225,7 @@ return false;
                     if (bold)
                         fs = FontStyle.Bold;
                     // Character set 0xcc is passed so the font uses the Cyrillic glyph set.
+                    fBitmap.Dispose();
                     fBitmap = new Font("Lucida Console", fSize, fs, GraphicsUnit.Point, 0xcc);
 		
                     SizeF size = gBmp.MeasureString(line, fBitmap);
@@ -257,6 +259,10 @@ return false;
             Graphics gr=Graphics.FromImage(monoBm);
             gr.FillRectangle(Brushes.White,0,0,monoBm.Width,monoBm.Height);
             gr.DrawImage(bgImg,0,0);
+            gr.Dispose();
+            fBitmap.Dispose();
+            gBmp.Dispose();
+            bgImg.Dispose();
 
             return monoBm;
         }

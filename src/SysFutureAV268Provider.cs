@@ -140,8 +140,8 @@ namespace PrintModule
 		{
 			SysFutureAV268PrinterState p=new SysFutureAV268PrinterState();
 			
-			// Too long or missing replies set DataError, which AllOk treats as not ready.
-			if (bytes==null || bytes.Length>1)
+			// Too long, empty or missing replies set DataError, which AllOk treats as not ready.
+			if (bytes==null || bytes.Length!=1)
 				p.DataError=true;
 			else
 			{

@@ -45,6 +45,7 @@ namespace PrintModule.Tests
 				Assert.True(custom.ParseDetectBytes(rs.InputStream));
 			}
 			Assert.False(custom.ParseDetectBytes(new byte[]{0x23}));
+			Assert.False(custom.ParseDetectBytes(new byte[0]));
 		}
 
 		[Fact]

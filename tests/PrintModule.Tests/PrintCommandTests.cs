@@ -51,7 +51,7 @@ namespace PrintModule.Tests
 		{
 			// Star takes sizes in tens
 			Assert.Equal("1B-69-02-02",Hex(new StarProvider().FontSize(20)));
-			Assert.Equal("1B-69-00-00",Hex(new StarProvider().FontSize(5,30)));
+			Assert.Equal("1B-69-00-03",Hex(new StarProvider().FontSize(5,30)));
 			Assert.Equal("1B-1D-61-02",Hex(new StarProvider().Align(2)));
 			// Swecoin knows only normal and double
 			Assert.Equal("1B-68-01-1B-77-01",Hex(new SwecoinProvider().FontSize(3)));

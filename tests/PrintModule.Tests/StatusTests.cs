@@ -91,6 +91,9 @@ namespace PrintModule.Tests
 			Assert.Equal(CanPrintEnum.Error,new CustomV80SProvider().ParseStateBytes(new byte[5]).CanPrint);
 			Assert.Equal(CanPrintEnum.Error,new CitizenCBM1000Provider().ParseStateBytes(new byte[2]).CanPrint);
 			Assert.Equal(CanPrintEnum.Error,new SysFutureAV268Provider().ParseStateBytes(null).CanPrint);
+			// no reply at all
+			Assert.Equal(CanPrintEnum.Error,new CitizenCBM1000Provider().ParseStateBytes(new byte[0]).CanPrint);
+			Assert.Equal(CanPrintEnum.Error,new SysFutureAV268Provider().ParseStateBytes(new byte[0]).CanPrint);
 		}
 	}
 }
