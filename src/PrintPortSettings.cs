@@ -8,8 +8,8 @@ namespace PrintModule
 	{
 		public int Port = 1;
 		public int BaudRate = 9600;
-		public Rs232.DataParity Parity = Rs232.DataParity.None;
-		public Rs232.DataStopBit StopBit = Rs232.DataStopBit.One;
+		public Rs232.DataParity Parity = Rs232.DataParity.dpNone;
+		public Rs232.DataStopBit StopBit = Rs232.DataStopBit.sbOneStopBit;
 		public int DataBit = 8;
 
 		public PrintPortSettings() {}

@@ -29,7 +29,7 @@ return false;
         public override PrintPortSettings[] GetPortSettings(int Port)
         {
             ArrayList alPortNames = new ArrayList();
-			alPortNames.Add(new PrintPortSettings(Port,38400,RS232.Rs232.DataParity.paNone, RS232.Rs232.DataStopBit.sbOneStopBit, 8));
+			alPortNames.Add(new PrintPortSettings(Port,38400,RS232.Rs232.DataParity.dpNone, RS232.Rs232.DataStopBit.sbOneStopBit, 8));
             return (PrintPortSettings[]) alPortNames.ToArray(typeof (PrintPortSettings));
         }
 

@@ -15,15 +15,12 @@ namespace RS232
 	{
 		public enum DataParity
 		{
-			None=0,
-			dpNone=None,
-			paNone=None
+			dpNone=0
 		}
 
 		public enum DataStopBit
 		{
-			One=1,
-			sbOneStopBit=One
+			sbOneStopBit=1
 		}
 
 		//сколько ждать следующего байта, мс

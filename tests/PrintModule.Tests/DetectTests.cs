@@ -67,7 +67,7 @@ namespace PrintModule.Tests
 				Assert.Equal("EPSON Like Provider (Cкорость: 9600)",epson.Caption());
 			}
 			Environment.SetEnvironmentVariable("RS232_COM11",null);
-			Assert.False(new StarProvider().Detect(new PrintPortSettings(11,9600,Rs232.DataParity.None,Rs232.DataStopBit.One,8)));
+			Assert.False(new StarProvider().Detect(new PrintPortSettings(11,9600,Rs232.DataParity.dpNone,Rs232.DataStopBit.sbOneStopBit,8)));
 		}
 	}
 }
