@@ -37,7 +37,7 @@ namespace PrintModule
 		{
 			CitizenCBM1000PrinterState ps=CitizenCBM1000PrinterState.Parse(bytes);
 			PrinterState p=new PrinterState();
-			p.CanPrint=ps.AllOk?CanPrintEnum.Ok:CanPrintEnum.Error;
+			p.CanPrint=ps.AllOk?CanPrintEnum.PRINT_OK:CanPrintEnum.PRINT_FAIL;
 			p.PaperOut=ps.PaperNearEnd || ps.PaperEndError;
 			p.Details=ps.ToString();
 			return p;

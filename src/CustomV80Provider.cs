@@ -53,7 +53,7 @@ namespace PrintModule
 		{
 			CustomV80PrinterState ps=CustomV80PrinterState.Parse(bytes);
 			PrinterState p=new PrinterState();
-			p.CanPrint=ps.AllOk? CanPrintEnum.Ok:CanPrintEnum.Error;
+			p.CanPrint=ps.AllOk? CanPrintEnum.PRINT_OK:CanPrintEnum.PRINT_FAIL;
 			p.PaperOut=ps.PaperNotPresent || ps.NearPaperEnd;
 			p.Details=ps.ToString();
 			return p;

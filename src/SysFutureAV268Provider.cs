@@ -104,7 +104,7 @@ namespace PrintModule
 		{
 			SysFutureAV268PrinterState ps=SysFutureAV268PrinterState.Parse(bytes);
 			PrinterState p=new PrinterState();
-			p.CanPrint=ps.AllOk? CanPrintEnum.Ok:CanPrintEnum.Error;
+			p.CanPrint=ps.AllOk? CanPrintEnum.PRINT_OK:CanPrintEnum.PRINT_FAIL;
 			p.PaperOut=ps.PaperEndError;
 			p.Details=ps.ToString();
 			return p;

@@ -1,15 +1,9 @@
 namespace Interfaces
 {
-	/// <summary>
-	/// Two states under two sets of names: the Star and Swecoin providers write PRINT_OK/PRINT_FAIL,
-	/// the Citizen, Custom and SysFuture providers write Ok/Error.
-	/// </summary>
 	public enum CanPrintEnum
 	{
 		PRINT_OK,
-		PRINT_FAIL,
-		Ok=PRINT_OK,
-		Error=PRINT_FAIL
+		PRINT_FAIL
 	}
 
 	/// <summary>

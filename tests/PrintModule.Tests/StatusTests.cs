@@ -26,19 +26,19 @@ namespace PrintModule.Tests
 			Assert.Equal(CanPrintEnum.PRINT_OK,Ask(new SwecoinProvider(),new byte[]{0,0}).CanPrint);
 			Assert.True(Ask(new SwecoinProvider(),new byte[]{0,0x01}).PaperOut);
 
-			Assert.Equal(CanPrintEnum.Ok,Ask(new CustomV80SProvider(),new byte[6]).CanPrint);
+			Assert.Equal(CanPrintEnum.PRINT_OK,Ask(new CustomV80SProvider(),new byte[6]).CanPrint);
 			PrinterState custom=Ask(new CustomV80SProvider(),new byte[]{0,0,0x01,0,0,0});
-			Assert.Equal(CanPrintEnum.Error,custom.CanPrint);
+			Assert.Equal(CanPrintEnum.PRINT_FAIL,custom.CanPrint);
 			Assert.True(custom.PaperOut);
 
-			Assert.Equal(CanPrintEnum.Ok,Ask(new CitizenCBM1000Provider(),new byte[]{0}).CanPrint);
+			Assert.Equal(CanPrintEnum.PRINT_OK,Ask(new CitizenCBM1000Provider(),new byte[]{0}).CanPrint);
 			PrinterState citizen=Ask(new CitizenCBM1000Provider(),new byte[]{0x0C});
-			Assert.Equal(CanPrintEnum.Error,citizen.CanPrint);
+			Assert.Equal(CanPrintEnum.PRINT_FAIL,citizen.CanPrint);
 			Assert.True(citizen.PaperOut);
 
-			Assert.Equal(CanPrintEnum.Ok,Ask(new SysFutureAV268Provider(),new byte[]{0}).CanPrint);
+			Assert.Equal(CanPrintEnum.PRINT_OK,Ask(new SysFutureAV268Provider(),new byte[]{0}).CanPrint);
 			PrinterState sysFuture=Ask(new SysFutureAV268Provider(),new byte[]{0x04});
-			Assert.Equal(CanPrintEnum.Error,sysFuture.CanPrint);
+			Assert.Equal(CanPrintEnum.PRINT_FAIL,sysFuture.CanPrint);
 			Assert.True(sysFuture.PaperOut);
 
 			Assert.False(new EpsonLikeProvider().CanStateEnquiry);
@@ -67,9 +67,9 @@ namespace PrintModule.Tests
 			Assert.True(star.PaperOut);
 			Assert.Equal("Ошибка обрезчика. "+PrinterCmdProvider.CONSTERRPAPERNEAROUT,star.Details);
 			PrinterState citizen=new CitizenCBM1000Provider().ParseStateBytes(new byte[]{0x01});
-			Assert.Equal(CanPrintEnum.Ok,citizen.CanPrint);
+			Assert.Equal(CanPrintEnum.PRINT_OK,citizen.CanPrint);
 			Assert.True(citizen.PaperOut);
-			Assert.Equal(CanPrintEnum.Ok,new CustomV80SProvider().ParseStateBytes(new byte[]{0,0,0x04,0,0,0}).CanPrint);
+			Assert.Equal(CanPrintEnum.PRINT_OK,new CustomV80SProvider().ParseStateBytes(new byte[]{0,0,0x04,0,0,0}).CanPrint);
 		}
 
 		[Fact]
@@ -80,20 +80,20 @@ namespace PrintModule.Tests
 			// Star: cover open
 			Assert.Equal(CanPrintEnum.PRINT_FAIL,new StarProvider().ParseStateBytes(new byte[]{0x23,0,0x20,0,0,0,0,0,0}).CanPrint);
 			// Custom: cutter error in byte 5
-			Assert.Equal(CanPrintEnum.Error,new CustomV80SProvider().ParseStateBytes(new byte[]{0,0,0,0,0,0x01}).CanPrint);
+			Assert.Equal(CanPrintEnum.PRINT_FAIL,new CustomV80SProvider().ParseStateBytes(new byte[]{0,0,0,0,0,0x01}).CanPrint);
 			// SysFuture: cover open
-			Assert.Equal(CanPrintEnum.Error,new SysFutureAV268Provider().ParseStateBytes(new byte[]{0x08}).CanPrint);
+			Assert.Equal(CanPrintEnum.PRINT_FAIL,new SysFutureAV268Provider().ParseStateBytes(new byte[]{0x08}).CanPrint);
 		}
 
 		[Fact]
 		public void RepliesOfTheWrongLengthAreErrors()
 		{
-			Assert.Equal(CanPrintEnum.Error,new CustomV80SProvider().ParseStateBytes(new byte[5]).CanPrint);
-			Assert.Equal(CanPrintEnum.Error,new CitizenCBM1000Provider().ParseStateBytes(new byte[2]).CanPrint);
-			Assert.Equal(CanPrintEnum.Error,new SysFutureAV268Provider().ParseStateBytes(null).CanPrint);
+			Assert.Equal(CanPrintEnum.PRINT_FAIL,new CustomV80SProvider().ParseStateBytes(new byte[5]).CanPrint);
+			Assert.Equal(CanPrintEnum.PRINT_FAIL,new CitizenCBM1000Provider().ParseStateBytes(new byte[2]).CanPrint);
+			Assert.Equal(CanPrintEnum.PRINT_FAIL,new SysFutureAV268Provider().ParseStateBytes(null).CanPrint);
 			// no reply at all
-			Assert.Equal(CanPrintEnum.Error,new CitizenCBM1000Provider().ParseStateBytes(new byte[0]).CanPrint);
-			Assert.Equal(CanPrintEnum.Error,new SysFutureAV268Provider().ParseStateBytes(new byte[0]).CanPrint);
+			Assert.Equal(CanPrintEnum.PRINT_FAIL,new CitizenCBM1000Provider().ParseStateBytes(new byte[0]).CanPrint);
+			Assert.Equal(CanPrintEnum.PRINT_FAIL,new SysFutureAV268Provider().ParseStateBytes(new byte[0]).CanPrint);
 		}
 	}
 }
