@@ -84,8 +84,8 @@ namespace PrintModule
 			MemoryStream m=new MemoryStream();
 			m.Write(new byte[3]{0x1b,0x74,0x11},0,3);
 			m.Write(new byte[3]{0x1b,0x33,25},0,3);		
-			byte[] mdb=Align(0);
-			m.Write(mdb,0,mdb.Length);
+			byte[] align=Align(0);
+			m.Write(align,0,align.Length);
 			m.Write(new byte[3]{0x1d,0x21,0x00},0,3);	
 			byte[] font=Font(1);
 			m.Write(font,0,font.Length);
@@ -94,7 +94,7 @@ namespace PrintModule
 			return m.ToArray();
 		}
 
-		protected string ae="EPSON Like Provider";
+		protected string m_sEpsonCaption="EPSON Like Provider";
 
 
 		public EpsonLikeProvider()
@@ -160,18 +160,18 @@ namespace PrintModule
 		{
 			// Accepts any port settings without talking to the device, which is why ExactDetect is
 			// false.
-			this.ae="EPSON Like Provider (Cкорость: "+pps.BaudRate.ToString()+")";
+			this.m_sEpsonCaption="EPSON Like Provider (Cкорость: "+pps.BaudRate.ToString()+")";
 			return true;
 		}
 		public override bool DetectDriver(string sPrinterName)
 		{
-			this.ae="EPSON Like Provider (через драйвер принтера "+sPrinterName+")";
+			this.m_sEpsonCaption="EPSON Like Provider (через драйвер принтера "+sPrinterName+")";
 			return true;
 		}
 
 		public override string Caption()
 		{
-			return ae;
+			return m_sEpsonCaption;
 		}
 
 		public override PrintPortSettings[] GetPortSettings(int Port)

@@ -30,16 +30,16 @@ namespace PrintModule
 				foreach(string pair in value.Split('|')){
 					// Each pair is split on '=' and its first two pieces used; a pair without '='
 					// (such as an empty string) throws IndexOutOfRangeException.
-					string S1=pair.Split('=')[0], S2=pair.Split('=')[1];
+					string sKey=pair.Split('=')[0], sValue=pair.Split('=')[1];
 					// Unknown keys are ignored and keys left out keep their current values, so a
 					// partial string only overrides what it names.
-					switch(S1){
-						case "Port": Port=Int32.Parse(S2); break;
-						case "BaudRate": BaudRate=Int32.Parse(S2); break;
+					switch(sKey){
+						case "Port": Port=Int32.Parse(sValue); break;
+						case "BaudRate": BaudRate=Int32.Parse(sValue); break;
 						// Enum.Parse expects the member names that the getter writes.
-						case "Parity": Parity=(Rs232.DataParity)Enum.Parse(typeof(Rs232.DataParity), S2); break;
-						case "StopBit": StopBit=(Rs232.DataStopBit)Enum.Parse(typeof(Rs232.DataStopBit), S2); break;
-						case "DataBit": DataBit=Int32.Parse(S2); break;
+						case "Parity": Parity=(Rs232.DataParity)Enum.Parse(typeof(Rs232.DataParity), sValue); break;
+						case "StopBit": StopBit=(Rs232.DataStopBit)Enum.Parse(typeof(Rs232.DataStopBit), sValue); break;
+						case "DataBit": DataBit=Int32.Parse(sValue); break;
 						default:break;
 					}
 				}

@@ -93,11 +93,11 @@ return false;
                 for(int i=0;i<bytes.Count;i++)
                 {
                     byte[] b=(byte [])bytes[i];
-                    bool EmptyRow=false;
-                    for(int j=0;j<b.Length && !EmptyRow;j++)
+                    bool hasDarkDot=false;
+                    for(int j=0;j<b.Length && !hasDarkDot;j++)
                         if (b[j]>0)
-                            EmptyRow=true;
-                    if (EmptyRow)
+                            hasDarkDot=true;
+                    if (hasDarkDot)
                         pos=i;
                 }
                 bytes.RemoveRange(pos+1,bytes.Count-pos-1);
