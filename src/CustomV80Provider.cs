@@ -16,7 +16,7 @@ namespace PrintModule
 
 		public override byte[] Reset()
 		{
-			return new byte[]{(byte)0x1B, (byte)0x40};
+			return new byte[]{0x1B, 0x40};
 		}
 
 		public override byte[] Cut()
@@ -75,8 +75,7 @@ namespace PrintModule
 		{
             if (bytes==null || bytes.Length==0)
                 return false;
-            byte qq=(byte)bytes[0];
-             return qq==(byte)93 || qq==(byte)94;
+            return bytes[0]==93 || bytes[0]==94;
         }
 		#endregion
 

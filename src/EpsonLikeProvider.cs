@@ -17,9 +17,7 @@ namespace PrintModule
 
 		public override string[] Features()
 		{
-			string[] feas=new string[1];
-			feas[0]="не фискальный";
-			return feas;
+			return new string[]{"не фискальный"};
 		}
 
 		public override bool CanStateEnquiry
@@ -65,18 +63,15 @@ namespace PrintModule
 		}
 		public override byte[] Reset()
 		{
-			byte[] bytes=new byte[0];
-			return bytes;
+			return new byte[0];
 		}
 		public override byte[] PrinterState()
 		{
-			byte[] d=new byte[0];
-			return d;
+			return new byte[0];
 		}
 		public override PrinterState ParseStateBytes(byte[] bytes)
 		{
-			PrinterState ps1=new PrinterState();
-			return ps1;
+			return new PrinterState();
 		
 		}
 		public override byte[] StartPrint()
@@ -140,7 +135,7 @@ namespace PrintModule
 		public override byte[] FontSize(byte height,byte width)
 		{
 			// Width is ignored; height is sent as the GS ! size byte as it stands.
-			return new byte[]{(byte)PrintCodes.GS,(byte)PrintCodes.EXCLAMATION,(byte)height};
+			return new byte[]{(byte)PrintCodes.GS,(byte)PrintCodes.EXCLAMATION,height};
 		}
 		public override byte[] Align(byte val)
 		{

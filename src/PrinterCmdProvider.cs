@@ -121,8 +121,7 @@ namespace PrintModule
 
 		public virtual string[] Features()
 		{
-			string[] feas=new string[0];
-			return feas;
+			return new string[0];
 		}
 
 		public virtual bool replaceTagInPattern()

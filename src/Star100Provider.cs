@@ -19,9 +19,7 @@ namespace PrintModule
 
 		public override string[] Features()
 		{
-			string[] feas=new string[1];
-			feas[0]="не фискальный";
-			return feas;
+			return new string[]{"не фискальный"};
 		}
 		public override bool CustomDetect()
 		{
@@ -48,7 +46,7 @@ namespace PrintModule
 			{
 				// Caption is overwritten even when the name then fails the match.
 				m_sCaption=sPrinterName;
-				return sPrinterName.ToUpper().IndexOf("STAR TSP100")==-1?false:true;
+				return sPrinterName.ToUpper().IndexOf("STAR TSP100")!=-1;
 			}
 		}
 
@@ -75,10 +73,8 @@ namespace PrintModule
 		}
 		public override byte[] FEED(int count)
 		{
-			byte FEED=(byte)0x61;
 			// Sends a single ESC a n command, so count is truncated to one byte; 300 becomes 44.
-			byte[] buf=new byte[3]{0x1B,FEED,(byte)count};
-			return buf;
+			return new byte[3]{0x1B,0x61,(byte)count};
 		}
 		public override byte[] Cut()
 		{

@@ -60,14 +60,14 @@ namespace PrintModule
 				// not expected to trigger.
 				try
 				{
-					ss.PaperNearEnd=(bytes[5]&(int)0x04)>0;
-					ss.PaperEndError=(bytes[5]&(int)0x08)>0;
-					ss.PrezenterPaperJamError=(bytes[4]&(int)0x04)>0;
-					ss.MechanicalError=(bytes[3]&(int)0x04)>0;
-					ss.StoppedByHighHeadTemperature=(bytes[3]&(int)0x40)>0;
-					ss.AutoCutterError=(bytes[3]&(int)0x08)>0;
-					ss.CoverOpen=(bytes[2]&(int)0x20)>0;
-					ss.OffLineStatus=(bytes[2]&(int)0x08)>0;				
+					ss.PaperNearEnd=(bytes[5]&0x04)>0;
+					ss.PaperEndError=(bytes[5]&0x08)>0;
+					ss.PrezenterPaperJamError=(bytes[4]&0x04)>0;
+					ss.MechanicalError=(bytes[3]&0x04)>0;
+					ss.StoppedByHighHeadTemperature=(bytes[3]&0x40)>0;
+					ss.AutoCutterError=(bytes[3]&0x08)>0;
+					ss.CoverOpen=(bytes[2]&0x20)>0;
+					ss.OffLineStatus=(bytes[2]&0x08)>0;				
 				}
 				catch
 				{
@@ -110,9 +110,7 @@ namespace PrintModule
 
 		public override string[] Features()
 		{
-			string[] feas=new string[1];
-			feas[0]="не фискальный";
-			return feas;
+			return new string[]{"не фискальный"};
 		}
 		public override bool CanStateEnquiry
 		{
@@ -197,8 +195,7 @@ namespace PrintModule
 
 		public override byte[] Align(byte val)
 		{
-			byte[] buf=new byte[4]{0x1b,0x1D,(byte)'a',val};
-			return buf;
+			return new byte[4]{0x1b,0x1D,(byte)'a',val};
 
 		}
 		public override byte[] FontSize(byte size)
@@ -224,8 +221,7 @@ namespace PrintModule
 
 		public override byte[] PrinterState()
 		{
-			byte[] d=new byte[3]{27,0x06,0x01};
-			return d;
+			return new byte[3]{27,0x06,0x01};
 		}
 		public override int StateBytesLength
 		{

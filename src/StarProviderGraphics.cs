@@ -79,12 +79,9 @@ return false;
                 ArrayList bytes = new ArrayList();
                 for (int x = 0; x < bm.Width; x++)
                 {
-                    byte b1 = 0;
-                    byte b2 = 0;
-                    byte b3 = 0;
-                    b1 = this.getBytefromImage(bm, x, y, y + 7);
-                    b2 = this.getBytefromImage(bm, x, y + 8, y + 15);
-                    b3 = this.getBytefromImage(bm, x, y + 16, y + 23);
+                    byte b1 = this.getBytefromImage(bm, x, y, y + 7);
+                    byte b2 = this.getBytefromImage(bm, x, y + 8, y + 15);
+                    byte b3 = this.getBytefromImage(bm, x, y + 16, y + 23);
                     bytes.Add(new byte[] {b1, b2, b3});
                 }
                 // pos ends at the index of the last column with any dark dot. If the band is all
@@ -113,10 +110,8 @@ return false;
         /// </summary>
         private byte getBytefromImage(Bitmap bm, int x, int y1, int y2)
         {
-            byte b;
-            b = 0;
-            byte mask;
-            mask=1;
+            byte b = 0;
+            byte mask = 1;
             for (int y = y2; y >= y1 && y < bm.Height; y--)
             {
                 Color c = bm.GetPixel(x,y);
@@ -160,17 +155,14 @@ return false;
             int imgHeight = 1;
             System.Windows.Forms.HorizontalAlignment align = System.Windows.Forms.HorizontalAlignment.Left;
             Boolean bold = false;
-            int font = 0;
             int Standart = 10;
             int fSize = Standart;
 
             float width = 550.0f;
 
             Font fBitmap = new Font("Lucida Console", fSize, FontStyle.Bold, GraphicsUnit.Point);
-            SizeF sizeMeasure = gBmp.MeasureString("-", fBitmap);
 
             int stringWidth = 60;
-            ArrayList lines = new ArrayList();
 
             // Lines starting with "<" are tags that change state for the following text lines
             // only; they draw nothing.

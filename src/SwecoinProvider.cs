@@ -136,9 +136,7 @@ namespace PrintModule
 
 		public override string[] Features()
 		{
-			string[] feas=new string[1];
-			feas[0]="не фискальный";
-			return feas;
+			return new string[]{"не фискальный"};
 		}
 		public override byte[] Reset()
 		{
@@ -153,8 +151,7 @@ namespace PrintModule
 		}
 		public override byte[] PrinterState()
 		{
-			byte[] d=new byte[3]{0x1B,0x05,0x06};
-			return d;
+			return new byte[3]{0x1B,0x05,0x06};
 		}
 		public override PrinterState ParseStateBytes(byte[] bytes)
 		{
@@ -233,7 +230,7 @@ namespace PrintModule
 		}
 		public override byte[] Align(byte val)
 		{
-			return new byte[]{0x1B,(byte)'N',(byte)val};
+			return new byte[]{0x1B,(byte)'N',val};
 		}
 		public override byte[] Font(byte val)
 		{

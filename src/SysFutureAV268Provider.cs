@@ -23,14 +23,13 @@ namespace PrintModule
 		public override byte[] Align(byte val)
 		{
 			// not supported by the printer
-			byte[] bytes=new byte[0];
-			return bytes;
+			return new byte[0];
 		}
 
 		public override byte[] FontSize(byte size)
 		{
 			// Any nonzero size selects one enlarged mode (0x19); zero restores normal.
-			return new byte[]{(byte)27,0x21,(byte)(size>0?0x19:0x0)};
+			return new byte[]{27,0x21,(byte)(size>0?0x19:0x0)};
 		}
 		public override byte[] FontSize(byte height, byte width)
 		{
@@ -44,8 +43,7 @@ namespace PrintModule
 
 		public override byte[] Cut()
 		{
-			byte[] bytes=new byte[]{27,0x69};
-			return bytes;
+			return new byte[]{27,0x69};
 		}
 
         public override byte[] StartPrint()
@@ -54,7 +52,7 @@ namespace PrintModule
         }
         public override byte[] Reset()
         {
-            return new byte[] {(byte)27,0x40};
+            return new byte[] {27,0x40};
               
         }
 
