@@ -110,7 +110,7 @@ namespace PrintModule
 			// Feeds the printed text past the cutter before the cut command.
 			byte[] feed=FEED(LFBeforeCut);
 			m.Write(feed,0,feed.Length);
-			m.WriteByte((byte)0x1B);
+			m.WriteByte((byte)PrintCodes.ESC);
 			m.WriteByte((byte)'m');
 			m.Flush();
 			m.Close();

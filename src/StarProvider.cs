@@ -172,7 +172,7 @@ namespace PrintModule
 			byte[] feed=this.FEED(LFBeforeCut);
 			m.Write(feed,0,feed.Length);
 
-			m.WriteByte((byte)0x1B);
+			m.WriteByte((byte)PrintCodes.ESC);
 			m.WriteByte((byte)'d');
 			m.WriteByte((byte)'0');
 			m.WriteByte((byte)PrintCodes.LF);
@@ -185,7 +185,7 @@ namespace PrintModule
 		public override byte[] StartPrint()
 		{
 			MemoryStream m=new MemoryStream();
-			m.Write(new byte[1]{0x18},0,1);
+			m.Write(new byte[1]{(byte)PrintCodes.CAN},0,1);
 			m.Write(new byte[4]{0x1b,0x43,0x0a,0x00},0,4);
 			m.Write(new byte[4]{0x1b,0x1d,0x74,0x0a},0,4);
 			m.Flush();
