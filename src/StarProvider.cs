@@ -99,8 +99,7 @@ namespace PrintModule
 	public class StarProvider:SwecoinProvider
 	{
 		/// <summary>
-		/// Hides the EpsonLike-style field so this class reads its own config value; the default
-		/// here is 5.
+		/// Line feeds before the cut, from the PrinterLFBeforeCut setting; the default here is 5.
 		/// </summary>
 		private int LFBeforeCut=0;
 		public override string Description()
