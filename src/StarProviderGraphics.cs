@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Drawing;
-using System.IO;
 
 using Interfaces;
 
@@ -16,7 +15,7 @@ namespace PrintModule
         #region StarProvider implementation
         public override byte[] StartPrint()
         {
-            return new MemoryStream().ToArray();
+            return new byte[0];
         }
 
 public override bool CustomDetect(){return true;}
