@@ -96,10 +96,5 @@ namespace PrintModule
 			m.Close();
 			return m.ToArray();
 		}
-		public override string BytesToStr(byte[] bytes)
-		{
-			// Decodes with code page 866, as the inherited StrToBytes encodes.
-			return System.Text.Encoding.GetEncoding(866).GetString(bytes);
-		}
 	}
 }
